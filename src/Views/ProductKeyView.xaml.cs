@@ -1,0 +1,24 @@
+using Prinotix.API;
+using Prinotix.Class;
+using Prinotix.Domain;
+using Prinotix.Helper;
+using Prinotix.Ninja;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Prinotix.Views
+{
+    /// <summary>
+    /// Interaction logic for ProductKeyView.xaml
+    /// </summary>
+    public partial class ProductKeyView : UserControl
+    {
+        /// <summary>
+        /// Builds the view from its markup, which holds only an empty grid and names no elements.
+        /// </summary>
+        public ProductKeyView()
+        {
+            InitializeComponent();
+        }
+    }
+}

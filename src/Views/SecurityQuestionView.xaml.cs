@@ -1,0 +1,22 @@
+using Prinotix.API;
+using Prinotix.Domain;
+using Prinotix.Helper;
+using Prinotix.Ninja;
+using Prinotix.Validation;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Prinotix.Views
+{
+    /// <summary>
+    /// Interaction logic for SecurityQuestionView.xaml
+    /// </summary>
+    public partial class SecurityQuestionView : UserControl
+    {
+        public SecurityQuestionView()
+        {
+            // Loads the empty grid declared in the markup; this view names no elements.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Prinotix.Class;
+using Prinotix.Helper;
+using Prinotix.Ninja;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Prinotix.Views
+{
+    /// <summary>
+    /// Interaction logic for TokenView.xaml
+    /// </summary>
+    public partial class TokenView : UserControl
+    {
+        public TokenView()
+        {
+            // Loads an empty grid; the markup declares no named elements here.
+            InitializeComponent();
+        }
+    }
+}
