@@ -1,8 +1,3 @@
-using Prinotix.API;
-using Prinotix.Class;
-using Prinotix.Domain;
-using Prinotix.Helper;
-using Prinotix.Ninja;
 using System.Windows;
 using System.Windows.Controls;
 

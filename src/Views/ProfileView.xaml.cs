@@ -1,11 +1,3 @@
-using Prinotix.API;
-using Prinotix.Class;
-using Prinotix.Controller.Account;
-using Prinotix.Controller.API;
-using Prinotix.Helper;
-using Prinotix.Ninja;
-using Prinotix.Service.Accounts;
-using Prinotix.Validation;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Prinotix.Services;
 using System.Windows.Threading;
 using System.Text.RegularExpressions;
-using Sql = Prinotix.Models.SQLiteRepository;
 
 namespace Prinotix.Views
 {

@@ -1,8 +1,3 @@
-using Prinotix.API;
-using Prinotix.Domain;
-using Prinotix.Helper;
-using Prinotix.Ninja;
-using Prinotix.Validation;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,6 +1,3 @@
-using Prinotix.Domain;
-using Prinotix.Helper;
-using Prinotix.Ninja;
 using System;
 using System.Text.RegularExpressions;
 using System.Windows;

@@ -1,10 +1,3 @@
-using Prinotix.API;
-using Prinotix.Class;
-using Prinotix.Controller;
-using Prinotix.Domain;
-using Prinotix.Helper;
-using Prinotix.Ninja;
-using Prinotix.Table;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,6 +1,3 @@
-using Prinotix.Class;
-using Prinotix.Helper;
-using Prinotix.Ninja;
 using System.Windows;
 using System.Windows.Controls;
 

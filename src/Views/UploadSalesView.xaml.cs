@@ -1,5 +1,3 @@
-using Prinotix.Domain;
-using Prinotix.Ninja;
 using System.Windows;
 using System.Windows.Controls;
 

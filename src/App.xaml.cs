@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace Prinotix
+{
+    /// <summary>
+    /// Starts the main window.
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
