@@ -158,7 +158,7 @@ namespace Prinotix.Services
             DownloadingIndicator = "Applying changes";
             UpdatetableData updates = await ServerRequest.SendRequest<UpdatetableData>("updates/", HttpMethod.Post, Form());
             foreach (UpdatedTable u in updates?.data ?? new List<UpdatedTable>())
-                await query.UpdateTableAsync(u.tableName, u.tableIdname, u.tableId, u.updatedColumn, u.newValue);
+                await query.update_table(u.tableName, u.updatedColumn, u.newValue, u.tableId, u.tableIdname);
             if (cancellation.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Downloading settings";
