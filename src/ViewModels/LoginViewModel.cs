@@ -40,6 +40,7 @@ namespace Prinotix.ViewModels
             Login = new BaseCommand(_Login);
             CancelUpload = new BaseCommand(cancelUpload);
             ServerOperationRequest = new BaseCommand(serverOperationRequest);
+            LoadSettings();
 
         }
 

@@ -189,6 +189,7 @@ namespace Prinotix.ViewModels
                 settings[0].ImgSrc = Helper.load_image(settings[0].Logo);
                 settings[0].BannerSource = Helper.load_image(settings[0].Banner);
                 Helper.SystemSettings = settings[0];
+                Helper.OurContact = settings[0];
                 // A missing last-upload date is filled in first, so later steps always have one.
                 if (string.IsNullOrEmpty(settings[0].lastuploaddate))
                     Helper.SetUploadDate();
@@ -264,7 +265,6 @@ namespace Prinotix.ViewModels
             _timer.Start();
 
             // The order poll starts only if the stored settings have a website.
-            // start_online_order_check also needs Helper.OurContact to have one.
             if (!string.IsNullOrEmpty(settings[0].website))
             {
                 ecommerceEnable = true;

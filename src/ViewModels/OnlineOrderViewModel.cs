@@ -272,7 +272,7 @@ namespace Prinotix.ViewModels
 
             // tell the server the any other thing using opx
             HttpContent content = new FormUrlEncodedContent(post);
-            Models.Online result = await ServerRequest.SendRequest<Models.Online>("addresshere", HttpMethod.Post, content);
+            Models.Online result = await ServerRequest.SendRequest<Models.Online>("customerOnlineOrder", HttpMethod.Post, content);
             if (result != null && result.success && result.data > 0)
             {
                 await query.SaveAllSalesAsync(SaleList);
