@@ -5,15 +5,15 @@ using System.Collections.Generic;
 
 namespace Microsoft.Office.Interop.Word
 {
-    public enum WdHeaderFooterIndex { wdHeaderFooterPrimary = 1 }
-    public enum WdFieldType { wdFieldPage = 33 }
-    public enum WdParagraphAlignment { wdAlignParagraphLeft = 0, wdAlignParagraphCenter = 1, wdAlignParagraphRight = 2 }
-    public enum WdColorIndex { wdAuto = 0, wdGray25 = 16 }
-    public enum WdColor { wdColorAutomatic = -16777216, wdColorGray25 = 12632256 }
-    public enum WdCellVerticalAlignment { wdCellAlignVerticalTop = 0, wdCellAlignVerticalCenter = 1 }
-    public enum WdBorderType { wdBorderTop = -1, wdBorderLeft = -2, wdBorderBottom = -3, wdBorderRight = -4 }
-    public enum WdLineStyle { wdLineStyleNone = 0, wdLineStyleSingle = 1 }
-    public enum WdInformation { wdVerticalPositionRelativeToPage = 6 }
+    public enum WdHeaderFooterIndex { wdHeaderFooterPrimary }
+    public enum WdFieldType { wdFieldPage }
+    public enum WdParagraphAlignment { wdAlignParagraphLeft, wdAlignParagraphCenter, wdAlignParagraphRight }
+    public enum WdColorIndex { wdAuto, wdGray25 }
+    public enum WdColor { wdColorAutomatic, wdColorGray25 }
+    public enum WdCellVerticalAlignment { wdCellAlignVerticalTop, wdCellAlignVerticalCenter }
+    public enum WdBorderType { wdBorderLeft, wdBorderBottom }
+    public enum WdLineStyle { wdLineStyleSingle, wdLineStyleNone }
+    public enum WdInformation { wdVerticalPositionRelativeToPage }
 
     public class Application
     {
@@ -128,7 +128,7 @@ namespace Microsoft.Office.Interop.Word
 
     public class Border
     {
-        public WdLineStyle LineStyle { get; set; } = WdLineStyle.wdLineStyleSingle;
+        public WdLineStyle LineStyle { get; set; }
     }
 
     public class Borders
@@ -164,13 +164,12 @@ namespace Microsoft.Office.Interop.Word
 
     public class Shading
     {
-        public WdColor BackgroundPatternColor { get; set; } = WdColor.wdColorAutomatic;
+        public WdColor BackgroundPatternColor { get; set; }
     }
 
     public class Cell
     {
         public int RowIndex { get; set; }
-        public int ColumnIndex { get; set; }
         public Range Range { get; } = new Range(null);
         public Shading Shading { get; } = new Shading();
         public WdCellVerticalAlignment VerticalAlignment { get; set; }
@@ -197,7 +196,7 @@ namespace Microsoft.Office.Interop.Word
             {
                 Row row = new Row();
                 for (int c = 1; c <= numColumns; c++)
-                    row.Cells.Add(new Cell { RowIndex = r, ColumnIndex = c });
+                    row.Cells.Add(new Cell { RowIndex = r });
                 table.Rows.Add(row);
             }
             Add(table);
