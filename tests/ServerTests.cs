@@ -22,7 +22,7 @@ namespace Prinotix.Tests
             var query = Store.Fresh();
 
             // ProductKeyViewModel shows "Invalid product key" for a reply without a contact.
-            var key = await ServerRequest.SendRequest<SettingModel>("authenticate/", HttpMethod.Post, StandIn.Form(("productkey", "ABCD-1234")));
+            var key = await ServerRequest.SendRequest<SettingModel>("authenticate/", HttpMethod.Post, ServerOperations.Form(("productkey", "ABCD-1234")));
             Assert.False(key.success);
             Assert.Null(key.data);
 
@@ -42,8 +42,8 @@ namespace Prinotix.Tests
 
             // A downloaded password is a hash, so LoginViewModel asks serverLogin/.
             Assert.True(Assert.Single(await query.UserAuthenticationAsync("08030000001")).password.Length > 50);
-            var right = await ServerRequest.SendRequest<ServerModel>("serverLogin/", HttpMethod.Post, StandIn.Form(("username", "08030000001"), ("password", "ada-pass")));
-            var wrong = await ServerRequest.SendRequest<ServerModel>("serverLogin/", HttpMethod.Post, StandIn.Form(("username", "08030000001"), ("password", "bola-pass")));
+            var right = await ServerRequest.SendRequest<ServerModel>("serverLogin/", HttpMethod.Post, ServerOperations.Form(("username", "08030000001"), ("password", "ada-pass")));
+            var wrong = await ServerRequest.SendRequest<ServerModel>("serverLogin/", HttpMethod.Post, ServerOperations.Form(("username", "08030000001"), ("password", "bola-pass")));
             Assert.True(right.success);
             Assert.False(wrong.success);
             Assert.Equal("Wrong username and password", wrong.message);
@@ -55,16 +55,16 @@ namespace Prinotix.Tests
             await using var server = await StandIn.Start();
             const string phone = "08030000002";
 
-            var forgot = await ServerRequest.SendRequest<ServerModel>("forgotPassword/", HttpMethod.Post, StandIn.Form(("phone", phone)));
+            var forgot = await ServerRequest.SendRequest<ServerModel>("forgotPassword/", HttpMethod.Post, ServerOperations.Form(("phone", phone)));
             Assert.Equal("confirm", forgot.message);
             string code = server.Server.Codes[phone];
-            Assert.False((await ServerRequest.SendRequest<ServerModel>("otp_login/", HttpMethod.Post, StandIn.Form(("phone", phone), ("otp", "000000")))).success);
-            Assert.True((await ServerRequest.SendRequest<ServerModel>("otp_login/", HttpMethod.Post, StandIn.Form(("phone", phone), ("otp", code)))).success);
+            Assert.False((await ServerRequest.SendRequest<ServerModel>("otp_login/", HttpMethod.Post, ServerOperations.Form(("phone", phone), ("otp", "000000")))).success);
+            Assert.True((await ServerRequest.SendRequest<ServerModel>("otp_login/", HttpMethod.Post, ServerOperations.Form(("phone", phone), ("otp", code)))).success);
 
-            var changed = await ServerRequest.SendRequest<Authentication>("changePasswordUsingOTP/", HttpMethod.Post, StandIn.Form(("oldpassword", code), ("newpassword", "new-pass"), ("user", "2")));
+            var changed = await ServerRequest.SendRequest<Authentication>("changePasswordUsingOTP/", HttpMethod.Post, ServerOperations.Form(("oldpassword", code), ("newpassword", "new-pass"), ("user", "2")));
             Assert.Equal("1", changed.data.ToString());
-            Assert.True((await ServerRequest.SendRequest<ServerModel>("serverLogin/", HttpMethod.Post, StandIn.Form(("username", phone), ("password", "new-pass")))).success);
-            Assert.False((await ServerRequest.SendRequest<ServerModel>("forgotPassword/", HttpMethod.Post, StandIn.Form(("phone", "0000")))).success);
+            Assert.True((await ServerRequest.SendRequest<ServerModel>("serverLogin/", HttpMethod.Post, ServerOperations.Form(("username", phone), ("password", "new-pass")))).success);
+            Assert.False((await ServerRequest.SendRequest<ServerModel>("forgotPassword/", HttpMethod.Post, ServerOperations.Form(("phone", "0000")))).success);
         }
 
         [Fact]
@@ -72,12 +72,12 @@ namespace Prinotix.Tests
         {
             await using var server = await StandIn.Start();
 
-            var wrong = await ServerRequest.SendRequest<Authentication>("changePassword/", HttpMethod.Post, StandIn.Form(("oldpassword", "guess"), ("newpassword", "x1"), ("user", "1")));
-            var right = await ServerRequest.SendRequest<Authentication>("changePassword/", HttpMethod.Post, StandIn.Form(("oldpassword", "ada-pass"), ("newpassword", "x1"), ("user", "1")));
+            var wrong = await ServerRequest.SendRequest<Authentication>("changePassword/", HttpMethod.Post, ServerOperations.Form(("oldpassword", "guess"), ("newpassword", "x1"), ("user", "1")));
+            var right = await ServerRequest.SendRequest<Authentication>("changePassword/", HttpMethod.Post, ServerOperations.Form(("oldpassword", "ada-pass"), ("newpassword", "x1"), ("user", "1")));
 
             // ProfileViewModel reads data: 0 is "Failed to change password".
             Assert.Equal(("0", "1"), (wrong.data.ToString(), right.data.ToString()));
-            Assert.True((await ServerRequest.SendRequest<ServerModel>("serverLogin/", HttpMethod.Post, StandIn.Form(("username", "08030000001"), ("password", "x1")))).success);
+            Assert.True((await ServerRequest.SendRequest<ServerModel>("serverLogin/", HttpMethod.Post, ServerOperations.Form(("username", "08030000001"), ("password", "x1")))).success);
         }
 
         [Fact]
@@ -91,8 +91,8 @@ namespace Prinotix.Tests
             await ServerOperations.UploadData();
             int serverId = (int)Assert.Single(server.Server.Table("Sale"))["serverId"];
 
-            var tooMany = await ServerRequest.SendRequest<ServerModel>("returned/", HttpMethod.Post, StandIn.Form(("quantity", "5"), ("reasons", "broken"), ("sale", serverId.ToString()), ("user", "1")));
-            var result = await ServerRequest.SendRequest<ServerModel>("returned/", HttpMethod.Post, StandIn.Form(("quantity", "1"), ("reasons", "broken"), ("sale", serverId.ToString()), ("user", "1")));
+            var tooMany = await ServerRequest.SendRequest<ServerModel>("returned/", HttpMethod.Post, ServerOperations.Form(("quantity", "5"), ("reasons", "broken"), ("sale", serverId.ToString()), ("user", "1")));
+            var result = await ServerRequest.SendRequest<ServerModel>("returned/", HttpMethod.Post, ServerOperations.Form(("quantity", "1"), ("reasons", "broken"), ("sale", serverId.ToString()), ("user", "1")));
 
             Assert.False(tooMany.success);
             Assert.True(result.success);
@@ -108,17 +108,17 @@ namespace Prinotix.Tests
             var notice = await ServerOperations.get_online_order_notice<OnlineCustomerData>();
             Assert.Equal("Ngozi Okafor", Assert.Single(notice.data).name);
 
-            var order = await ServerRequest.SendRequest<OnlineOrderData>("customerOnlineOrder", HttpMethod.Post, StandIn.Form(("opx", "order"), ("customer", "21")));
+            var order = await ServerRequest.SendRequest<OnlineOrderData>("customerOnlineOrder", HttpMethod.Post, ServerOperations.Form(("opx", "order"), ("customer", "21")));
             Assert.Equal(new[] { "2026-12-01", "2026-12-01", "2026-12-02" }, order.data.Select(x => x.orderDate));
 
             // As OnlineOrderViewModel confirms one date's lines.
-            var confirm = await ServerRequest.SendRequest<Online>("customerOnlineOrder", HttpMethod.Post, StandIn.Form(("opx", "confirm order"), ("groupIdentifier", "online 1 TILL"), ("date", "2026-12-01"), ("customer", "21")));
+            var confirm = await ServerRequest.SendRequest<Online>("customerOnlineOrder", HttpMethod.Post, ServerOperations.Form(("opx", "confirm order"), ("groupIdentifier", "online 1 TILL"), ("date", "2026-12-01"), ("customer", "21")));
             Assert.True(confirm.success);
             Assert.Equal(2, confirm.data);
-            order = await ServerRequest.SendRequest<OnlineOrderData>("customerOnlineOrder", HttpMethod.Post, StandIn.Form(("opx", "order"), ("customer", "21")));
+            order = await ServerRequest.SendRequest<OnlineOrderData>("customerOnlineOrder", HttpMethod.Post, ServerOperations.Form(("opx", "order"), ("customer", "21")));
             Assert.Equal("Bottled water", Assert.Single(order.data).product);
 
-            await ServerRequest.SendRequest<Online>("customerOnlineOrder", HttpMethod.Post, StandIn.Form(("opx", "confirm order"), ("groupIdentifier", "online 2 TILL"), ("date", "2026-12-02"), ("customer", "21")));
+            await ServerRequest.SendRequest<Online>("customerOnlineOrder", HttpMethod.Post, ServerOperations.Form(("opx", "confirm order"), ("groupIdentifier", "online 2 TILL"), ("date", "2026-12-02"), ("customer", "21")));
             Assert.Empty((await ServerOperations.get_online_order_notice<OnlineCustomerData>()).data);
         }
 

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Prinotix.Models;
@@ -27,11 +25,6 @@ namespace Prinotix.Tests
             Helper.OurContact = null;
             Helper.SystemSettings = new Settings { ID = 1, domain = running.app.Urls.First() };
             return running;
-        }
-
-        public static FormUrlEncodedContent Form(params (string key, string value)[] fields)
-        {
-            return new FormUrlEncodedContent(fields.Select(x => new KeyValuePair<string, string>(x.key, x.value)));
         }
 
         public async ValueTask DisposeAsync()
