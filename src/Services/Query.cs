@@ -11,9 +11,6 @@ namespace Prinotix.Services
     {
         public Query()
         {
-            // Each table setup starts without being awaited, so the tables may not exist yet when
-            // the constructor returns; a query issued straight away can reach a table before it is
-            // created.
             InitializeAsync<Contact>().SafeFireAndForget();
 
             InitializeAsync<Purchase>().SafeFireAndForget();

@@ -24,7 +24,7 @@ namespace Prinotix.Services
         /// </summary>
         public static string DownloadingIndicator { get; set; }
 
-        internal static FormUrlEncodedContent Form(params (string key, string value)[] fields)
+        private static FormUrlEncodedContent Form(params (string key, string value)[] fields)
         {
             return new FormUrlEncodedContent(fields.Select(x => new KeyValuePair<string, string>(x.key, x.value ?? "")));
         }

@@ -8,11 +8,11 @@ namespace Microsoft.Office.Interop.Word
     public enum WdHeaderFooterIndex { wdHeaderFooterPrimary }
     public enum WdFieldType { wdFieldPage }
     public enum WdParagraphAlignment { wdAlignParagraphLeft, wdAlignParagraphCenter, wdAlignParagraphRight }
-    public enum WdColorIndex { wdAuto, wdGray25 }
-    public enum WdColor { wdColorAutomatic, wdColorGray25 }
-    public enum WdCellVerticalAlignment { wdCellAlignVerticalTop, wdCellAlignVerticalCenter }
+    public enum WdColorIndex { wdGray25 }
+    public enum WdColor { wdColorGray25 }
+    public enum WdCellVerticalAlignment { wdCellAlignVerticalCenter }
     public enum WdBorderType { wdBorderLeft, wdBorderBottom }
-    public enum WdLineStyle { wdLineStyleSingle, wdLineStyleNone }
+    public enum WdLineStyle { wdLineStyleNone }
     public enum WdInformation { wdVerticalPositionRelativeToPage }
 
     public class Application
@@ -35,16 +35,9 @@ namespace Microsoft.Office.Interop.Word
     public class Document
     {
         public List<Section> Sections { get; } = new List<Section> { new Section() };
-        public Range Content { get; }
+        public Range Content { get; } = new Range();
         public Tables Tables { get; } = new Tables();
         public Shapes Shapes { get; } = new Shapes();
-
-        public Document()
-        {
-            Content = new Range(this);
-        }
-
-        public List<Paragraph> AllParagraphs { get; } = new List<Paragraph>();
     }
 
     public class Section
@@ -55,7 +48,7 @@ namespace Microsoft.Office.Interop.Word
 
     public class HeaderFooter
     {
-        public Range Range { get; } = new Range(null);
+        public Range Range { get; } = new Range();
     }
 
     /// <summary>
@@ -64,21 +57,12 @@ namespace Microsoft.Office.Interop.Word
     /// </summary>
     public class Range
     {
-        private readonly Document document;
-
-        public Range(Document document)
-        {
-            this.document = document;
-        }
-
         public string Text { get; set; } = "";
-        public int Start { get; private set; }
-        public int End { get; private set; }
         public Font Font { get; } = new Font();
         public ParagraphFormat ParagraphFormat { get; } = new ParagraphFormat();
         public Fields Fields { get; } = new Fields();
         public Borders Borders { get; } = new Borders();
-        public Paragraphs Paragraphs => new Paragraphs(document);
+        public Paragraphs Paragraphs { get; } = new Paragraphs();
         public int ParagraphIndex { get; set; }
 
         public Dictionary<WdInformation, float> Information => new Dictionary<WdInformation, float>
@@ -88,8 +72,7 @@ namespace Microsoft.Office.Interop.Word
 
         public void SetRange(int start, int end)
         {
-            Start = start;
-            End = end;
+            Text = Text.Substring(start, end - start);
         }
 
         public void InsertParagraphAfter()
@@ -100,9 +83,9 @@ namespace Microsoft.Office.Interop.Word
 
     public class Font
     {
-        public float Size { get; set; } = 11;
+        public float Size { get; set; }
         public int Bold { get; set; }
-        public string Name { get; set; } = "Calibri";
+        public string Name { get; set; }
         public WdColorIndex ColorIndex { get; set; }
     }
 
@@ -111,18 +94,11 @@ namespace Microsoft.Office.Interop.Word
         public WdParagraphAlignment Alignment { get; set; }
     }
 
-    public class Field
+    public class Fields : List<WdFieldType>
     {
-        public WdFieldType Type { get; set; }
-    }
-
-    public class Fields : List<Field>
-    {
-        public Field Add(Range range, WdFieldType type)
+        public void Add(Range range, WdFieldType type)
         {
-            Field field = new Field { Type = type };
-            Add(field);
-            return field;
+            Add(type);
         }
     }
 
@@ -145,19 +121,12 @@ namespace Microsoft.Office.Interop.Word
         public Range Range { get; set; }
     }
 
-    public class Paragraphs
+    public class Paragraphs : List<Paragraph>
     {
-        private readonly Document document;
-
-        public Paragraphs(Document document)
-        {
-            this.document = document;
-        }
-
         public Paragraph Add(ref object range)
         {
-            Paragraph paragraph = new Paragraph { Range = new Range(document) { ParagraphIndex = document.AllParagraphs.Count + 1 } };
-            document.AllParagraphs.Add(paragraph);
+            Paragraph paragraph = new Paragraph { Range = new Range { ParagraphIndex = Count + 1 } };
+            Add(paragraph);
             return paragraph;
         }
     }
@@ -170,7 +139,7 @@ namespace Microsoft.Office.Interop.Word
     public class Cell
     {
         public int RowIndex { get; set; }
-        public Range Range { get; } = new Range(null);
+        public Range Range { get; } = new Range();
         public Shading Shading { get; } = new Shading();
         public WdCellVerticalAlignment VerticalAlignment { get; set; }
     }
@@ -184,14 +153,13 @@ namespace Microsoft.Office.Interop.Word
     {
         public Borders Borders { get; } = new Borders();
         public List<Row> Rows { get; } = new List<Row>();
-        public Range Range { get; set; }
     }
 
     public class Tables : List<Table>
     {
         public Table Add(Range range, int numRows, int numColumns, ref object defaultTableBehavior, ref object autoFitBehavior)
         {
-            Table table = new Table { Range = range };
+            Table table = new Table();
             for (int r = 1; r <= numRows; r++)
             {
                 Row row = new Row();

@@ -18,12 +18,12 @@ namespace Prinotix.StandIn
             ["Customer"] = "customerId", ["Sale"] = "serverId", ["Payments"] = "serverId"
         };
 
-        public JsonObject Data { get; }
+        private JsonObject Data { get; }
 
         /// <summary>
         /// The password reset codes issued, by phone.
         /// </summary>
-        public Dictionary<string, string> Codes { get; } = new Dictionary<string, string>();
+        private Dictionary<string, string> Codes { get; } = new Dictionary<string, string>();
 
         public Server(string seedPath)
         {
