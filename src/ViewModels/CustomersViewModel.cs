@@ -311,11 +311,8 @@ namespace Prinotix.ViewModels
                 // at the same last row in both lists.
                 c[cc.Count - 1].print = "\uF02F";
                 c[cc.Count - 1].Print = new BaseCommand(_print);
-
-                // The value is formatted with the current culture's currency, and a "$" symbol is
-                // then changed to "₦". Under other cultures the symbol stays as it is.
-                NetTotal = String.Format("{0:C}", grandtotal).Replace("$", "₦");
             }
+            NetTotal = Helper.CurrencyFormat(grandtotal);
 
             Records = cc;
             view = (CollectionView)CollectionViewSource.GetDefaultView(Records);

@@ -195,6 +195,7 @@ namespace Prinotix.ViewModels
                                 Pay = new BaseCommand(_Pay),
                                 salesIdentifier= px[0].groupIdentifier,
                                 paid= sum,
+                                discounts = discount,
                                 total=total}) ;
 
                         }
@@ -214,9 +215,7 @@ namespace Prinotix.ViewModels
             int i = purchaseDetails.FindIndex(x => x.salesIdentifier == obj.ToString());
             if (i > -1) {
 
-                // bal is total minus net paid, so it still includes the discount. The check below
-                // therefore compares balance against that.
-                double bal = (purchaseDetails[i].total - purchaseDetails[i].paid);
+                double bal = (purchaseDetails[i].total - purchaseDetails[i].paid - purchaseDetails[i].discounts);
 
                 if (purchaseDetails[i].balance > bal)
                 {

@@ -131,7 +131,7 @@ namespace Prinotix.ViewModels
         private async void _Login(object obj)
         {
             var ids = await query.GetUserIdsAsync();
-            if (ids == null || ids.Count <= 0)
+            if (ids == null || ids.Count <= 0 || string.IsNullOrEmpty(ids[0].iIdList))
             {
                 MessageBox.Show("Please download staff from server");
                 return;

@@ -71,6 +71,7 @@ namespace Prinotix.ViewModels
                         {
                             var query = new Query();
                             await query.update_table("users", "password",NewPassword, Helper.User.userId.ToString(), "userId");
+                            Helper.User.password = NewPassword;
                             MessageBox.Show("Password change was successful");
                         }
                         else MessageBox.Show("Failed to change password");
