@@ -30,6 +30,7 @@ namespace Prinotix.Models
         private double salePrice;
         private int quantity;
         private double total;
+        private int inStock;
 
         public string product { get; set; }
         public string barcode { get; set; }
@@ -38,7 +39,12 @@ namespace Prinotix.Models
         public string categoriesId { get; set; }
         public int bought { get; set; }
         public int sold { get; set; }
-        public int stock { get; set; }
+        public int stock
+        {
+            get => inStock;
+            set => SetProperty(ref inStock, value);
+        }
+
         public bool Printing { get; set; }
         public string date { get; set; }
         public string invoiceNumber { get; set; }

@@ -106,7 +106,7 @@ namespace Prinotix.ViewModels
                         {
                             tempC.Add(new CategoryButton
                             {
-                                SaveEdit = new BaseCommand(_category),
+                                SaveEdit = Categories[i].SaveEdit,
                                 ButtonWidth = buttonWidth,
                                 category = Categories[i].category.ToLower().Replace(" and ", " & ").ToUpper(),
                                 categoryId = Categories[i].categoryId
@@ -257,8 +257,8 @@ namespace Prinotix.ViewModels
             }
 
 
-            // Disabled while saving so the sale cannot be submitted twice. It is re-enabled once
-            // the cart is cleared below.
+            // Disabled while saving so the sale cannot be submitted twice. It is enabled again when
+            // a line is added to the emptied cart.
             ButtonEnable = false;
 
             // The invoice number is precise to the second. groupIdentifier joins the sale rows to
@@ -283,7 +283,7 @@ namespace Prinotix.ViewModels
                 catch { }
             }
 
-            await Task.Run(() =>
+            await Task.Run(async () =>
             {
                 foreach (ItemsOnSale ss in CartItem)
                 {
@@ -303,7 +303,7 @@ namespace Prinotix.ViewModels
                     s.customersId = !string.IsNullOrEmpty(Phone) ? Phone : "0";
                     s.usersId = Helper.User.userId;
                     s.paymentMethod = PaymentMethod;
-                    query.SaveSalesAsync(s);
+                    await query.SaveSalesAsync(s);
                 }
             });
             Payments p = new Payments
@@ -320,12 +320,9 @@ namespace Prinotix.ViewModels
             Printer.Print(Name, Phone, Address, CartItem, serialNum, Paid, Print, Discounts);
 
             Discounts = 0;
-            Cart = new List<ItemsOnSale>();
-            CartItem = Cart;
-            ButtonEnable = true;
-            Name = "";
-            Phone = "";
-            Address = "";
+            // The sold lines are the grid's own objects, so the grid is reloaded with the stock
+            // left after this sale.
+            cancelButton("");
 
         }
 
@@ -632,11 +629,12 @@ namespace Prinotix.ViewModels
                 {
                     List<ItemsOnSale> it = await query.SearchProductBarcodeAsync(Barcode);
                     display_products(it);
-                    selectItem(it[0].productId);
+                    if (it[0].Available)
+                        selectItem(it[0].productId);
                 }
-                Barcode = "";
             }
             catch { }
+            Barcode = "";
 
 
 
@@ -953,7 +951,7 @@ namespace Prinotix.ViewModels
                 {
                     //are in cartitems but are not in item category
 
-                    for (int i = 0; i < CartItem.Count; i++)
+                    for (int i = CartItem.Count - 1; i >= 0; i--)
                     {
                         if (!CartItem[i].CartFound)
                         {
@@ -1028,15 +1026,13 @@ namespace Prinotix.ViewModels
             {
                 CartItem = new List<ItemsOnSale>();
 
-                // Removing the last unit drops the line and gives the unit back to the displayed
-                // stock.
+                // The unit goes back to the displayed stock, and removing the last unit drops the
+                // line.
+                Cart[c].stock += 1;
                 if (Cart[c].Quantity > 1)
                     Cart[c].Quantity--;
                 else
-                {
-                    Cart[c].stock += 1;
                     Cart.RemoveAt(c);
-                }
 
                 CartItem = Cart;
 
@@ -1074,6 +1070,7 @@ namespace Prinotix.ViewModels
                 {
                     List<ItemsOnSale> o = CartItem;
                     o[c].Quantity++;
+                    o[c].stock--;
                     // Assigning the same list does not fire the setter, so the total is
                     // recalculated explicitly.
                     CartItem = o;
@@ -1116,6 +1113,7 @@ namespace Prinotix.ViewModels
                 {
                     CartItem = new List<ItemsOnSale>();
                     d.UniqueKey = DateTime.Now.Ticks.ToString();
+                    d.Quantity = 1;
                     d.stock -= 1;
                     Cart.Add(d);
                     CartItem = Cart;
