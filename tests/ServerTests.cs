@@ -52,8 +52,9 @@ namespace Prinotix.Tests
             var pen = Assert.Single(await query.GetProductByIdAsync("1"));
             Assert.Equal(100 - 13, pen.AvalableQuantity);
             Assert.Equal(24, Assert.Single(await query.GetProductByIdAsync("3")).AvalableQuantity);
-            // The server's table change, then the next upload date.
+            // The server's table change and settings, then the next upload date.
             Assert.Equal(450, Assert.Single(await query.GetProductByIdAsync("2")).unitSalePrice);
+            Assert.Equal(7, Helper.SystemSettings.allowreturn);
             Assert.Equal(System.DateTime.Now.AddDays(7).ToString("yyyy-MM-dd"), Helper.SystemSettings.nextuploaddate);
 
             // A second run finds everything held.
@@ -74,6 +75,22 @@ namespace Prinotix.Tests
             Assert.False(await ServerOperations.UploadData());
             Assert.Single(await query.GetSalesForUploadAsync());
             Assert.Null((await query.GetUserIdsAsync())[0].iIdList);
+        }
+
+        [Fact]
+        public async Task A_sync_whose_upload_gets_no_ids_answers_false_and_keeps_the_dates()
+        {
+            var server = await StandIn.Start();
+            var query = Store.Fresh();
+            await query.SaveSalesAsync(Store.Sale("1", 1, 150));
+            Helper.SystemSettings.nextuploaddate = "2026-12-01";
+            // The server stops after the status check.
+            await server.DisposeAsync();
+            ServerOperations.cancellation = new CancellationTokenSource();
+
+            Assert.False(await ServerOperations.UploadData());
+            Assert.Single(await query.GetSalesForUploadAsync());
+            Assert.Equal("2026-12-01", Helper.SystemSettings.nextuploaddate);
         }
     }
 }

@@ -83,7 +83,8 @@ namespace Prinotix.Services
         /// <summary>
         /// Uploads the customers, sales and payments still waiting, downloads what is not held,
         /// applies the server's table changes and settings, then sets the next upload date. It
-        /// stops between steps when cancelled and then answers false.
+        /// stops between steps when cancelled or when an upload gets no ids back, and then answers
+        /// false.
         /// </summary>
         public static async Task<bool> UploadData()
         {
@@ -94,6 +95,7 @@ namespace Prinotix.Services
             if (customers.Count > 0)
             {
                 List<int> ids = await Upload("Customer", customers);
+                if (ids == null) return false;
                 for (int i = 0; ids != null && i < ids.Count; i++)
                     await query.update_table("Customer", "customerId", ids[i], customers[i].phones, "phones");
             }
@@ -104,6 +106,7 @@ namespace Prinotix.Services
             if (sales.Count > 0)
             {
                 List<int> ids = await Upload("Sale", sales);
+                if (ids == null) return false;
                 for (int i = 0; ids != null && i < ids.Count; i++)
                 {
                     sales[i].serverId = ids[i];
@@ -117,6 +120,7 @@ namespace Prinotix.Services
             if (payments.Count > 0)
             {
                 List<int> ids = await Upload("Payments", payments);
+                if (ids == null) return false;
                 for (int i = 0; ids != null && i < ids.Count; i++)
                     await query.update_table("Payments", "serverId", ids[i], payments[i].id.ToString(), "id");
             }
@@ -164,7 +168,12 @@ namespace Prinotix.Services
             DownloadingIndicator = "Downloading settings";
             SettingModel settings = await ServerRequest.SendRequest<SettingModel>("settings/", HttpMethod.Post, Form());
             if (settings?.data != null && settings.data.Count > 0)
+            {
                 await query.update_Settings(settings.data[0]);
+                Helper.SystemSettings.allowPartPayment = settings.data[0].allowPartPayment;
+                Helper.SystemSettings.allowPriceInput = settings.data[0].allowPriceInput;
+                Helper.SystemSettings.allowreturn = settings.data[0].allowreturn;
+            }
 
             Helper.SetUploadDate();
             DownloadingIndicator = "Done";

@@ -32,7 +32,19 @@ namespace Prinotix.Services
                 if (string.IsNullOrEmpty(address))
                     address = Helper.SystemSettings?.domain;
                 if (string.IsNullOrEmpty(address))
-                    address = Environment.GetEnvironmentVariable("PRINOTIX_SERVER");
+                    address = VendorAddress;
+                return address.EndsWith("/") ? address : address + "/";
+            }
+        }
+
+        /// <summary>
+        /// The vendor's address, from PRINOTIX_SERVER when that is set.
+        /// </summary>
+        public static string VendorAddress
+        {
+            get
+            {
+                string address = Environment.GetEnvironmentVariable("PRINOTIX_SERVER");
                 if (string.IsNullOrEmpty(address))
                     address = "https://account.vendor.example/pos/";
                 return address.EndsWith("/") ? address : address + "/";

@@ -60,6 +60,7 @@ namespace Prinotix.ViewModels
             this.LoginEnable = false;
             OnBusyUploadVisibility = Visibility.Collapsed;
             BusyUploadVisibility = Visibility.Visible;
+            ServerOperations.cancellation = new System.Threading.CancellationTokenSource();
 
             var active = await ServerOperations.IsActive();
             if (!active)
@@ -69,7 +70,6 @@ namespace Prinotix.ViewModels
                 LoginEnable = true;
                 return;
             }
-            ServerOperations.cancellation = new System.Threading.CancellationTokenSource();
             bool succ = await ServerOperations.UploadData();
             if (!succ)
                 MessageBox.Show("Operation was cancel");

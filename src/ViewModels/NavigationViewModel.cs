@@ -108,6 +108,9 @@ namespace Prinotix.ViewModels
                 // then throws, and the catch below handles it.
                 System.Type viewName = System.Type.GetType("Prinotix.ViewModels." + view);
                 CurrentPageViewModel = (IPageViewModel)Activator.CreateInstance(viewName);
+                // However the login page is reached, it starts the pollers once.
+                if (CurrentPageViewModel is LoginViewModel && _timer == null)
+                    StartPollers(Helper.OurContact);
                 string menuselection = view.Replace("ViewModel", "");
                 string border = menuselection + "Border";
                 Active.HighlightSelectMenu(menuselection, border);
@@ -241,16 +244,20 @@ namespace Prinotix.ViewModels
             return go;
         }
 
+        private void LoginPage(List<Settings> settings)
+        {
+            
+            CurrentPageViewModel = new LoginViewModel();
+            StartPollers(settings[0]);
+        }
+
         /// <summary>
         /// The update check runs every 30 seconds. The timer ticks once a second and counts _time
         /// down to zero, so the first check comes about 30 seconds after login. It must run on the
         /// UI dispatcher because it sets bound properties.
         /// </summary>
-        private void LoginPage(List<Settings> settings)
+        private void StartPollers(Contact contact)
         {
-            
-            CurrentPageViewModel = new LoginViewModel();
-
             _time = TimeSpan.FromSeconds(30);
             _timer = new System.Windows.Threading.DispatcherTimer(new TimeSpan(0, 0, 1), System.Windows.Threading.DispatcherPriority.Normal, delegate
             {
@@ -265,7 +272,7 @@ namespace Prinotix.ViewModels
             _timer.Start();
 
             // The order poll starts only if the stored settings have a website.
-            if (!string.IsNullOrEmpty(settings[0].website))
+            if (!string.IsNullOrEmpty(contact?.website))
             {
                 ecommerceEnable = true;
                 start_online_order_check();
@@ -299,6 +306,9 @@ namespace Prinotix.ViewModels
         {
             OnBusyUploadVisibility = Visibility.Collapsed;
             BusyUploadVisibility = Visibility.Visible;
+            // A fresh token for each run, made before Cancel is shown, lets cancelUpload stop only
+            // the current run.
+            ServerOperations.cancellation = new System.Threading.CancellationTokenSource();
             bool networkActive = await ServerOperations.IsActive();
             if (!networkActive)
             {
@@ -307,9 +317,6 @@ namespace Prinotix.ViewModels
                 return;
             }
 
-            // A fresh token for each upload lets cancelUpload stop only the current run.
-            // Cancelling before any upload has started finds no token yet.
-            ServerOperations.cancellation = new System.Threading.CancellationTokenSource();
             bool successful = await ServerOperations.UploadData();
             if (!successful)
                 System.Windows.MessageBox.Show("Operation was cancel");
@@ -402,7 +409,7 @@ namespace Prinotix.ViewModels
                         wc.DownloadFileCompleted += Wc_DownloadFileCompleted;
                         wc.DownloadFileAsync(
                             // Param1 = Link of file
-                            new System.Uri(string.Format("https://account.vendor.example/pos/app/bizorganizer/{0}", VersionName)),
+                            new System.Uri(new System.Uri(ServerRequest.VendorAddress), "app/bizorganizer/" + VersionName),
                             // Param2 = Path to save
                             savePath
                         );
@@ -434,13 +441,17 @@ namespace Prinotix.ViewModels
         }
 
         /// <summary>
-        /// This handler also runs after a failed or cancelled download, and reports the same
-        /// message then.
+        /// This handler also runs after a failed or cancelled download, and then says so.
         /// </summary>
         private void Wc_DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
             Notifications[downloadId].Downloading = Visibility.Collapsed;
-            Notifications[downloadId].DownloadInfo = "Please check your desktop for " + Notifications[downloadId].name;
+            if (e.Cancelled)
+                Notifications[downloadId].DownloadInfo = "The download of " + Notifications[downloadId].name + " was cancelled";
+            else if (e.Error != null)
+                Notifications[downloadId].DownloadInfo = "The download of " + Notifications[downloadId].name + " failed: " + e.Error.Message;
+            else
+                Notifications[downloadId].DownloadInfo = "Please check your desktop for " + Notifications[downloadId].name;
         }
 
         private void wc_DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
@@ -460,18 +471,14 @@ namespace Prinotix.ViewModels
             {
                 if (result.data.Count > 0)
                 {
-                    List<VersionModel> notices = Notifications != null ? Notifications : new List<VersionModel>();
-                    // This counts only the newly returned versions, not notices already in the
-                    // list.
-                    TotalNotice = result.data.Count;
+                    List<VersionModel> notices = Notifications != null ? new List<VersionModel>(Notifications) : new List<VersionModel>();
+                    TotalNotice = notices.Count + result.data.Count;
                     TotalNoticeMessage = "You have " + TotalNotice.ToString() + " notice";
                     foreach (VersionModel notice in result.data)
                     {
                         notice.ClickedNotice = new BaseCommand(_ClickedNotice);
                         notices.Add(notice);
                     }
-                    // The same list instance is set again, so a binding that compares references
-                    // may not see the additions.
                     Notifications = notices;
                 }
                 _timer.Stop();
@@ -543,7 +550,7 @@ namespace Prinotix.ViewModels
         async Task check_online_order()
         {
             OnlineCustomerData result = await ServerOperations.get_online_order_notice<OnlineCustomerData>();
-            List<VersionModel> notices = Notifications != null ? Notifications : new List<VersionModel>();
+            List<VersionModel> notices = Notifications != null ? new List<VersionModel>(Notifications) : new List<VersionModel>();
 
             if (result != null && result.data != null && result.data.Count > 0)
             {

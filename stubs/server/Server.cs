@@ -102,6 +102,14 @@ namespace Prinotix.StandIn
                 lock (Data)
                     return Reply(true, "", Table("Versions").Where(x => Version.Parse(x["version"].ToString()) > current).Select(x => x.DeepClone()).ToList());
             });
+            app.MapGet("/app/bizorganizer/{name}", (string name) =>
+            {
+                lock (Data)
+                {
+                    JsonObject entry = Find("Versions", "name", name);
+                    return entry == null ? Results.NotFound() : Results.Text($"{entry["title"]}: {entry["message"]}\n");
+                }
+            });
 
             Post(app, "/upload/", Upload);
             Post(app, "/download/", Download);
@@ -172,7 +180,7 @@ namespace Prinotix.StandIn
 
         /// <summary>
         /// Stores the rows under new ids, answered in their order; an uploaded sale adds to its
-        /// product's sold total.
+        /// product's sold total. A customer whose phone is held is answered with that customer's id.
         /// </summary>
         private IResult Upload(IFormCollection f)
         {
@@ -185,6 +193,12 @@ namespace Prinotix.StandIn
             foreach (JsonNode node in JsonNode.Parse(f["data"].ToString()).AsArray())
             {
                 JsonObject row = node.DeepClone().AsObject();
+                JsonObject customer = table == "Customer" ? Find("Customer", "phones", row["phones"]?.ToString()) : null;
+                if (customer != null)
+                {
+                    ids.Add((int)customer[key]);
+                    continue;
+                }
                 row[key] = next;
                 ids.Add(next++);
                 stored.Add(row);
