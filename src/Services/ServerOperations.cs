@@ -96,7 +96,7 @@ namespace Prinotix.Services
             {
                 List<int> ids = await Upload("Customer", customers);
                 if (ids == null) return false;
-                for (int i = 0; ids != null && i < ids.Count; i++)
+                for (int i = 0; i < ids.Count; i++)
                     await query.update_table("Customer", "customerId", ids[i], customers[i].phones, "phones");
             }
             if (cancellation.IsCancellationRequested) return false;
@@ -107,7 +107,7 @@ namespace Prinotix.Services
             {
                 List<int> ids = await Upload("Sale", sales);
                 if (ids == null) return false;
-                for (int i = 0; ids != null && i < ids.Count; i++)
+                for (int i = 0; i < ids.Count; i++)
                 {
                     sales[i].serverId = ids[i];
                     await query.UpdateSalesAsync(sales[i]);
@@ -121,7 +121,7 @@ namespace Prinotix.Services
             {
                 List<int> ids = await Upload("Payments", payments);
                 if (ids == null) return false;
-                for (int i = 0; ids != null && i < ids.Count; i++)
+                for (int i = 0; i < ids.Count; i++)
                     await query.update_table("Payments", "serverId", ids[i], payments[i].id.ToString(), "id");
             }
             if (cancellation.IsCancellationRequested) return false;
