@@ -72,7 +72,10 @@ namespace Prinotix.Tests
             ServerOperations.cancellation = new CancellationTokenSource();
             ServerOperations.cancellation.Cancel();
 
-            Assert.False(await ServerOperations.UploadData());
+            Task<bool> sync = ServerOperations.UploadData();
+            // A second Upload makes a fresh token while the cancelled run goes on.
+            ServerOperations.cancellation = new CancellationTokenSource();
+            Assert.False(await sync);
             Assert.Single(await query.GetSalesForUploadAsync());
             Assert.Null((await query.GetUserIdsAsync())[0].iIdList);
         }

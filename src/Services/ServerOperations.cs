@@ -83,11 +83,12 @@ namespace Prinotix.Services
         /// <summary>
         /// Uploads the customers, sales and payments still waiting, downloads what is not held,
         /// applies the server's table changes and settings, then sets the next upload date. It
-        /// stops between steps when cancelled or when an upload gets no ids back, and then answers
-        /// false.
+        /// stops between steps when the token it starts with is cancelled or when an upload gets no
+        /// ids back, and then answers false.
         /// </summary>
         public static async Task<bool> UploadData()
         {
+            CancellationToken token = cancellation.Token;
             Query query = new Query();
 
             DownloadingIndicator = "Uploading customers";
@@ -99,7 +100,7 @@ namespace Prinotix.Services
                 for (int i = 0; i < ids.Count; i++)
                     await query.update_table("Customer", "customerId", ids[i], customers[i].phones, "phones");
             }
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Uploading sales";
             List<Sale> sales = await query.GetSalesForUploadAsync();
@@ -113,7 +114,7 @@ namespace Prinotix.Services
                     await query.UpdateSalesAsync(sales[i]);
                 }
             }
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Uploading payments";
             List<Payments> payments = await query.GetPaymentsForUploadAsync();
@@ -124,32 +125,32 @@ namespace Prinotix.Services
                 for (int i = 0; i < ids.Count; i++)
                     await query.update_table("Payments", "serverId", ids[i], payments[i].id.ToString(), "id");
             }
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Downloading staff";
             List<Users> users = await Download<Users>("Users", await query.GetUserIdsAsync());
             if (users.Count > 0) await query.SaveUserAsync(users);
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Downloading categories";
             List<Category> categories = await Download<Category>("Category", await query.GetCategoryIdsAsync());
             if (categories.Count > 0) await query.SaveCategoryAsync(categories);
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Downloading products";
             List<Product> products = await Download<Product>("Product", await query.GetProductIdsAsync());
             if (products.Count > 0) await query.SaveProductAsync(products);
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Downloading customers";
             List<Customer> newCustomers = await Download<Customer>("Customer", await query.GetCustomerIdsAsync());
             if (newCustomers.Count > 0) await query.SaveAllCustomerAsync(newCustomers);
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Downloading payments";
             List<Payments> newPayments = await Download<Payments>("Payments", await query.GetPaymentsServerIdsAsync());
             if (newPayments.Count > 0) await query.SaveAllPaymentAsync(newPayments);
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Downloading stock";
             List<Purchase> purchases = await Download<Purchase>("Purchase", null);
@@ -157,13 +158,13 @@ namespace Prinotix.Services
             HashSet<string> held = new HashSet<string>((heldIds.Count > 0 ? heldIds[0].iIdList ?? "" : "").Split(','));
             await query.SaveAllPurchaseAsync(purchases.FindAll(x => !held.Contains(x.productId)));
             await query.UpdateAllPurchaseAsync(purchases.FindAll(x => held.Contains(x.productId)));
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Applying changes";
             UpdatetableData updates = await ServerRequest.SendRequest<UpdatetableData>("updates/", HttpMethod.Post, Form());
             foreach (UpdatedTable u in updates?.data ?? new List<UpdatedTable>())
                 await query.update_table(u.tableName, u.updatedColumn, u.newValue, u.tableId, u.tableIdname);
-            if (cancellation.IsCancellationRequested) return false;
+            if (token.IsCancellationRequested) return false;
 
             DownloadingIndicator = "Downloading settings";
             SettingModel settings = await ServerRequest.SendRequest<SettingModel>("settings/", HttpMethod.Post, Form());

@@ -60,9 +60,11 @@ namespace Prinotix.ViewModels
             this.LoginEnable = false;
             OnBusyUploadVisibility = Visibility.Collapsed;
             BusyUploadVisibility = Visibility.Visible;
-            ServerOperations.cancellation = new System.Threading.CancellationTokenSource();
+            var run = new System.Threading.CancellationTokenSource();
+            ServerOperations.cancellation = run;
 
             var active = await ServerOperations.IsActive();
+            if (run.IsCancellationRequested) return;
             if (!active)
             {
                 OnBusyUploadVisibility = Visibility.Visible;

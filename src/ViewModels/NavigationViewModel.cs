@@ -307,9 +307,11 @@ namespace Prinotix.ViewModels
             OnBusyUploadVisibility = Visibility.Collapsed;
             BusyUploadVisibility = Visibility.Visible;
             // A fresh token for each run, made before Cancel is shown, lets cancelUpload stop only
-            // the current run.
-            ServerOperations.cancellation = new System.Threading.CancellationTokenSource();
+            // the current run; a run cancelled during the status check stops there.
+            var run = new System.Threading.CancellationTokenSource();
+            ServerOperations.cancellation = run;
             bool networkActive = await ServerOperations.IsActive();
+            if (run.IsCancellationRequested) return;
             if (!networkActive)
             {
                 OnBusyUploadVisibility = Visibility.Visible;
