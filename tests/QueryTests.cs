@@ -19,7 +19,9 @@ namespace Prinotix.Tests
             await query.SaveProductAsync(new List<Product> { new Product { productId = "A", product = "pen" }, new Product { productId = "B", product = "ink" } });
             await query.SaveCustomerAsync(new Customer { phones = "0801", name = "ada" });
             await query.SaveCustomerAsync(new Customer { phones = "0802", name = "bola" });
-            await query.SaveAllSalesAsync(new List<Sale> { Store.Sale("A", 2, 200, "0801"), Store.Sale("B", 5, 100, "0802", "g2"), Store.Sale("B", 1, 20, "0801", "g3") });
+            var older = Store.Sale("B", 1, 20, "0801", "g3");
+            older.soldDate = "2026-01-01";
+            await query.SaveAllSalesAsync(new List<Sale> { Store.Sale("A", 2, 200, "0801"), Store.Sale("B", 5, 100, "0802", "g2"), older });
 
             var gross = (await query.GetGrossSalesAsync())[0];
             var king = (await query.GetKingCustomerAsync())[0];
@@ -29,6 +31,7 @@ namespace Prinotix.Tests
             Assert.Equal(8, double.Parse(gross.info));
             Assert.Equal(("ada", 220.0), (king.info, double.Parse(king.value)));
             Assert.Equal("ink", best.info);
+            Assert.Equal(new[] { "g1", "g2" }, (await query.GetTodaySales()).Select(x => x.groupIdentifier));
         }
 
         [Fact]

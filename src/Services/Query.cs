@@ -36,8 +36,9 @@ namespace Prinotix.Services
         public Task<List<Sale>> GetTodaySales()
         {
             // soldDate is compared as text in yyyy-MM-dd form. Today's date is computed on this
-            // machine and bound as a value.
-            return Database.Table<Sale>().Where(x => x.soldDate == DateTime.Now.ToString("yyyy-MM-dd")).ToListAsync();
+            // machine, before the query, and bound as a value.
+            string today = DateTime.Now.ToString("yyyy-MM-dd");
+            return Database.Table<Sale>().Where(x => x.soldDate == today).ToListAsync();
         }
 
         public Task<List<DasboardSummary>> GetGrossSalesAsync()
