@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Security.Cryptography;
 using System.Windows.Media.Imaging;
 using Prinotix.Models;
 using Prinotix.Services;
@@ -46,6 +47,41 @@ namespace Prinotix.Public
         {
             return string.Format("Total: {0}  Discount: {1}  Paid: {2}  Balance: {3}",
                 total.CurrencyFormat(), discount.CurrencyFormat(), (paid - discount).CurrencyFormat(), (total - paid).CurrencyFormat());
+        }
+
+        /// <summary>
+        /// A staff password as the local store keeps it: "salt:hash", a random 16-byte salt and
+        /// the PBKDF2-SHA256 hash of the password with it, both in base64, 49 characters in all.
+        /// </summary>
+        public static string HashPassword(string password, byte[] salt = null)
+        {
+            salt = salt ?? RandomNumberGenerator.GetBytes(16);
+            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(password ?? "", salt, 100000, HashAlgorithmName.SHA256, 16);
+            return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(hash);
+        }
+
+        /// <summary>
+        /// The salt of a password kept by HashPassword; null for any other value: none, the
+        /// server's hash, or a password kept as typed before passwords were hashed.
+        /// </summary>
+        private static byte[] PasswordSalt(string stored)
+        {
+            byte[] salt = new byte[16];
+            return stored?.Length == 49 && stored[24] == ':' && Convert.TryFromBase64String(stored.Substring(0, 24), salt, out int length) && length == 16 ? salt : null;
+        }
+
+        public static bool IsPasswordHash(string stored)
+        {
+            return PasswordSalt(stored) != null;
+        }
+
+        /// <summary>
+        /// True when stored is HashPassword's form of password.
+        /// </summary>
+        public static bool CheckPassword(string password, string stored)
+        {
+            byte[] salt = PasswordSalt(stored);
+            return salt != null && HashPassword(password, salt) == stored;
         }
 
         public static string GetSelectedDate(string date)

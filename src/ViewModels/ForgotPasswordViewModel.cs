@@ -72,8 +72,8 @@ namespace Prinotix.ViewModels
                 {
                     Helper.OTP = Code;
                     Helper.IsOTP = true;
-                    Helper.User.password = Code;
-                    await query.update_table("users", "password", Code, Helper.User.userId.ToString(), "userId");
+                    Helper.User.password = Helper.HashPassword(Code);
+                    await query.update_table("users", "password", Helper.User.password, Helper.User.userId.ToString(), "userId");
                     Mediator.Notify("GoToProfileView", "ProfileViewModel");
                     Mediator.Notify("ShowNavigation", "Nil");
                 }

@@ -121,7 +121,7 @@ namespace Prinotix.ViewModels
 
             if (result != null && result.success)
             {
-                user.password =Password;
+                user.password = Helper.HashPassword(Password);
                 await query.UpdateStaffAsync(user);
                 onLogin(user);
             }
@@ -146,11 +146,13 @@ namespace Prinotix.ViewModels
                 var users = await query.UserAuthenticationAsync(Username);
                 if (users != null && users.Count>0)
                 {
-                    if (users[0].password == "" || users[0].password.Length > 50)
+                    // A password is kept here hashed; any other value (none, the server's hash, or
+                    // one kept as typed before) is checked by the server, and then kept hashed.
+                    if (!Helper.IsPasswordHash(users[0].password))
                     {
                         await ServerAuth(users[0]);
                     }
-                    else if (users[0].password == Password)
+                    else if (Helper.CheckPassword(Password, users[0].password))
                     {
                         onLogin(users[0]);
                     }

@@ -52,7 +52,7 @@ namespace Prinotix.ViewModels
         }
         async void _ChangePassword(object obj)
         {
-            if (OldPassword == Helper.User.password)
+            if (Helper.CheckPassword(OldPassword, Helper.User.password))
             {
                 if (NewPassword == RepeatPassword)
                 {
@@ -65,18 +65,19 @@ namespace Prinotix.ViewModels
                     LoginEnable = false;
                     var content = new System.Net.Http.FormUrlEncodedContent(post);
                     var result = await ServerRequest.SendRequest<Authentication>(Link, System.Net.Http.HttpMethod.Post, content);
-                    if (result.success == true && int.TryParse(result.data.ToString(), out int n))
+                    if (result != null && result.success == true && int.TryParse(result.data?.ToString(), out int n))
                     {
                         if (Convert.ToInt32(result.data.ToString()) > 0)
                         {
                             var query = new Query();
-                            await query.update_table("users", "password",NewPassword, Helper.User.userId.ToString(), "userId");
-                            Helper.User.password = NewPassword;
+                            string hashed = Helper.HashPassword(NewPassword);
+                            await query.update_table("users", "password", hashed, Helper.User.userId.ToString(), "userId");
+                            Helper.User.password = hashed;
                             MessageBox.Show("Password change was successful");
                         }
                         else MessageBox.Show("Failed to change password");
                     }
-                    else MessageBox.Show(result.message);
+                    else if (result != null) MessageBox.Show(result.message);
                     LoginEnable = true;
                 }
                 else MessageBox.Show("Passwords does not match");
