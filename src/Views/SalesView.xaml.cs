@@ -17,7 +17,7 @@ namespace Prinotix.Views
         /// Raises KeyDown for keys pressed anywhere, not only inside this control, so Enter and
         /// Escape can redirect focus globally.
         /// </summary>
-        KeyboardListener KListener = new KeyboardListener();
+        KeyboardListener KListener;
         public SalesView()
         {
            
@@ -108,12 +108,13 @@ namespace Prinotix.Views
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Disposed on unload; the handler is attached on every load to this same instance.
+            // Disposed on unload; every load starts a new listener with the handler attached.
             KListener.Dispose();
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            KListener = new KeyboardListener();
             KListener.KeyDown += new RawKeyEventHandler(KListener_KeyDown);
         }
     }
