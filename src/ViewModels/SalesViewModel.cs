@@ -80,12 +80,13 @@ namespace Prinotix.ViewModels
                     gridCPWidth = value;
                     // Fits as many 90-unit buttons as the width allows, splits the width evenly
                     // among them and takes 6 off each. Example: width 600 gives 6.67, floored to
-                    // 6, so 600 / 6 - 6 = 94.
+                    // 6, so 600 / 6 - 6 = 94. Below 90 no whole button fits, and dividing a
+                    // double by zero raises nothing, so such a width is split by 6.
                     buttonWidth = gridCPWidth / 90;
 
                     try
                     {
-                        buttonWidth = gridCPWidth / Math.Floor(Math.Abs(buttonWidth));
+                        buttonWidth = gridCPWidth / (Math.Abs(buttonWidth) >= 1 ? Math.Floor(Math.Abs(buttonWidth)) : 6);
                     }
                     catch
                     {
@@ -309,7 +310,7 @@ namespace Prinotix.ViewModels
             Payments p = new Payments
             {
                 paid = Paid + Discounts,
-                paymentTime = DateTime.Now.ToString("HH:mm:ss tt"),
+                paymentTime = DateTime.Now.ToString("hh:mm:ss tt"),
                 salesIdentifier = groupIdentifier,
                 paymentDate = date,
                 discounts = Discounts
@@ -960,7 +961,7 @@ namespace Prinotix.ViewModels
                             {
                                 p[0].stock = p[0].bought - p[0].sold;
 
-                                if (p[0].stock == 0)
+                                if (p[0].stock <= 0)
                                 {
                                     RemoveItemFromCartItem(i);
                                 }
