@@ -44,7 +44,7 @@ namespace Prinotix.ViewModels
                     MessageBox.Show("You have already return this item");
                     return;
                 }
-                if(ReturnedQty == 0)
+                if(ReturnedQty <= 0)
                 {
                     MessageBox.Show("Please provide quantity");
                     return;
@@ -84,10 +84,8 @@ namespace Prinotix.ViewModels
                             await query.update_table("Sale", "quantity", qty.ToString(), Product.saleId.ToString(), "saleId");
                             await query.update_table("Sale", "amount", amt.ToString(), Product.saleId.ToString(), "saleId");
                         }
-                    } catch { }
-                    // Shown whenever the server accepted the return, even if the local save or
-                    // sale update threw.
-                    MessageBox.Show("Saved");
+                        MessageBox.Show("Saved");
+                    } catch (Exception ex) { MessageBox.Show(ex.Message); }
                 }
                 else
                     MessageBox.Show(result?.message ?? "Unable to save return");
