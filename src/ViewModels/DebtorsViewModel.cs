@@ -230,7 +230,7 @@ namespace Prinotix.ViewModels
                     paid = purchaseDetails[i].balance,
                     salesIdentifier = obj.ToString(),
                     paymentDate = DateTime.Now.ToString("yyyy-MM-dd"),
-                    paymentTime = DateTime.Now.ToString("HH:mm:ss tt")
+                    paymentTime = DateTime.Now.ToString("hh:mm:ss tt")
                 };
 
                 try {
@@ -243,6 +243,7 @@ namespace Prinotix.ViewModels
                 }
                 catch (Exception ex)
                 {
+                    purchaseDetails[i].ButtonEnable = true;
                     MessageBox.Show(ex.Message);
                 }
             }
