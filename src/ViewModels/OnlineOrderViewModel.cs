@@ -76,10 +76,9 @@ namespace Prinotix.ViewModels
             {
                 try
                 {
-                    // A null result throws here and is swallowed, so a failed request shows no
-                    // message.
-                    if(!result.success)
-                        MessageBox.Show(result.message);
+                    // A null result is a request that did not reach the server.
+                    if(result == null || !result.success)
+                        MessageBox.Show(result?.message ?? "operation failed please try again.");
                 }
                 catch { }
             }
@@ -154,7 +153,12 @@ namespace Prinotix.ViewModels
                         // checked.
                         Products = await query.GetProductsInAsync(string.Join(",", ProductIds.ToArray()));
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        // Without the stock there is no check, so no order is offered to confirm.
+                        MyOrder = null;
+                        MessageBox.Show(ex.Message);
+                    }
                 }
             }
             catch { }
@@ -280,7 +284,7 @@ namespace Prinotix.ViewModels
                 Payments p = new Payments()
                 {
                     paid = order.Total,
-                    paymentTime = DateTime.Now.ToString("HH:mm:ss tt"),
+                    paymentTime = DateTime.Now.ToString("hh:mm:ss tt"),
                     salesIdentifier = groupIdentifier,
                     paymentDate = date,
                 };
