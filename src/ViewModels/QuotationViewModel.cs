@@ -255,7 +255,11 @@ namespace Prinotix.ViewModels
         }
         private async void LoadCategories()
         {
-            Categories = await query.GetCategoriesAsync();
+            try
+            {
+                Categories = await query.GetCategoriesAsync();
+            }
+            catch { }
         }
 
         private List<Category> categories;
