@@ -217,7 +217,7 @@ namespace Prinotix.ViewModels
                         await query.DeleteDispatched(obj.ToString());
                         SelectedProduct(Record.saleId);
                     }
-                    catch { }
+                    catch (System.Exception ex) { MessageBox.Show(ex.Message); }
                 }
             }
         }
