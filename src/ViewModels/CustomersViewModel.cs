@@ -135,8 +135,8 @@ namespace Prinotix.ViewModels
                 /// for spend
 
                 List<CustomerSpend> s = await query.GetCustomerSpendAsync(d[i].phones);
-                // TotalSpent is only set when a spend row comes back, so with no rows it keeps the
-                // previous customer's figure.
+                // SUM with no GROUP BY always gives one row; a customer with no sales gets 0, so
+                // the previous customer's figure never stays.
                 if (s != null && s.Count > 0)
                     TotalSpent = Helper.CurrencyFormat(s[0].amount);
 
