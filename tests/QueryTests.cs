@@ -147,12 +147,12 @@ namespace Prinotix.Tests
             var sale = Store.Sale("A", 5, 100);
             await query.SaveSalesAsync(sale);
 
-            Assert.Equal(1, await query.SaveReturbAsync(new Returns { salesId = sale.saleId, returnedquantity = 2, serverId = 7 }));
-            await Assert.ThrowsAsync<SQLiteException>(() => query.SaveReturbAsync(new Returns { salesId = sale.saleId, returnedquantity = 1, serverId = 8 }));
+            Assert.Equal(1, await query.SaveReturnAsync(new Returns { salesId = sale.saleId, returnedquantity = 2, serverId = 7 }));
+            await Assert.ThrowsAsync<SQLiteException>(() => query.SaveReturnAsync(new Returns { salesId = sale.saleId, returnedquantity = 1, serverId = 8 }));
             await query.update_table("Sale", "quantity", "3", sale.saleId.ToString(), "saleId");
             await query.update_table("Sale", "amount", "60", sale.saleId.ToString(), "saleId");
 
-            Assert.Single(await query.GetReturbAsync(sale.saleId));
+            Assert.Single(await query.GetReturnAsync(sale.saleId));
             var updated = Assert.Single(await query.GetSalesForUploadAsync());
             Assert.Equal((3, 60.0), (updated.quantity, updated.amount));
         }

@@ -115,17 +115,17 @@ namespace Prinotix.Services
             string stmt = "SELECT * FROM [UserAuth] ORDER BY ID DESC LIMIT 1";
             return Database.QueryAsync<Users>(stmt);
         }
-        public Task<List<PurchaseItems>> GetPurchaseItemsAsync(string identifires)
+        public Task<List<PurchaseItems>> GetPurchaseItemsAsync(string identifiers)
         {
             string stmt = "SELECT DISTINCT s.soldDate,s.amount,s.saleId,s.unitPrice,m.product,s.quantity,s.groupIdentifier FROM Sale s ";
             stmt += " INNER JOIN Product m ON m.productId=s.productsId INNER JOIN payments p ";
-            object[] ids = SplitIdList(identifires);
+            object[] ids = SplitIdList(identifiers);
             stmt += " ON s.groupIdentifier=p.salesIdentifier WHERE p.id IN(" + Placeholders(ids.Length) + ") ORDER BY s.saleId";
             return Database.QueryAsync<PurchaseItems>(stmt, ids);
         }
-        public Task<List<Payments>> GetPaymentsAsync(string identifires)
+        public Task<List<Payments>> GetPaymentsAsync(string identifiers)
         {
-            object[] ids = SplitIdList(identifires);
+            object[] ids = SplitIdList(identifiers);
             string stmt = "SELECT * FROM payments WHERE id IN(" + Placeholders(ids.Length) + ") ORDER BY salesIdentifier";
             return Database.QueryAsync<Payments>(stmt, ids);
         }
@@ -421,7 +421,7 @@ namespace Prinotix.Services
             return Database.UpdateAsync(sale);
         }
 
-        public Task<int> SaveReturbAsync(Returns r)
+        public Task<int> SaveReturnAsync(Returns r)
         {
             return Database.InsertAsync(r);
         }
@@ -434,7 +434,7 @@ namespace Prinotix.Services
             // Only purchases still marked updated=0 are listed.
             return Database.QueryAsync<Ids>("SELECT GROUP_CONCAT(purchaseId) AS iIdList FROM Purchases WHERE updated=0");
         }
-        public Task<List<Returns>> GetReturbAsync(int id)
+        public Task<List<Returns>> GetReturnAsync(int id)
         {
             return Database.Table<Returns>().Where(x => x.salesId == id).ToListAsync();
         }

@@ -38,7 +38,7 @@ namespace Prinotix.ViewModels
         {
             if (Product != null && Product.serverId > 0)
             {
-                var da = await query.GetReturbAsync(Product.saleId);
+                var da = await query.GetReturnAsync(Product.saleId);
                 if(da.Count > 0)
                 {
                     MessageBox.Show("You have already return this item");
@@ -72,7 +72,7 @@ namespace Prinotix.ViewModels
                     Returns r = new Returns() { reasons = ReasonForReturn, returnedDate = DateTime.Now.ToString("yyyy-MM-dd"), returnedquantity = ReturnedQty, salesId = Product.saleId, serverId = Convert.ToInt32(result.message) };
                     try
                     {
-                        int i = await query.SaveReturbAsync(r);
+                        int i = await query.SaveReturnAsync(r);
                         if (i > 0)
                         {
                             // Sale quantity and amount are recomputed from unit price, e.g. 5 sold
