@@ -38,8 +38,8 @@ namespace Prinotix.ViewModels
         {
             if (Product != null && Product.serverId > 0)
             {
-                var da = await query.GetReturnAsync(Product.saleId);
-                if(da.Count > 0)
+                var returns = await query.GetReturnAsync(Product.saleId);
+                if(returns.Count > 0)
                 {
                     MessageBox.Show("You have already return this item");
                     return;
@@ -127,9 +127,8 @@ namespace Prinotix.ViewModels
         {
             // allowreturn is a day count; with 7, any date earlier than now minus 7 days is
             // refused and the list is left as it was.
-            var allowedDate = -1 * Helper.SystemSettings.allowreturn;
-            var allowSpan = DateTime.Now.AddDays(allowedDate);
-            if (allowSpan > Convert.ToDateTime(Date))
+            var earliestDate = DateTime.Now.AddDays(-Helper.SystemSettings.allowreturn);
+            if (earliestDate > Convert.ToDateTime(Date))
             {
                 MessageBox.Show("Date exceeed maximun permitted days");
                 return;
