@@ -51,7 +51,7 @@ namespace Prinotix.ViewModels
                     {
                         // The entry that was open takes the summed total and its sale identifiers
                         // before the next customer starts.
-                        set_bebtors_values(ref deb, t, identifiers);
+                        set_debtors_values(ref deb, t, identifiers);
                         p = d.phones;
                         deb.Add(d);
                         identifiers = new List<string>();
@@ -65,7 +65,7 @@ namespace Prinotix.ViewModels
 
                 }
 
-                set_bebtors_values(ref deb, t, identifiers);
+                set_debtors_values(ref deb, t, identifiers);
 
 
 
@@ -86,7 +86,7 @@ namespace Prinotix.ViewModels
         /// This writes into the last entry of deb. It sets the total and joins the identifiers with
         /// commas, for example "a1,b2".
         /// </summary>
-        private void set_bebtors_values(ref List<Debtor> deb, double t,List<string> identifiers) {
+        private void set_debtors_values(ref List<Debtor> deb, double t,List<string> identifiers) {
             deb[deb.Count - 1].SelectedDebtor = new BaseCommand(_SelectedDebtor);
             deb[deb.Count - 1].identifier = String.Join(",", identifiers);
             deb[deb.Count - 1].total = t;
