@@ -22,7 +22,7 @@ namespace Prinotix.Public
         public static bool IsOTP { get; set; }
         public static string ProductKey { get; set; }
         public static int SerialNumber { get; set; }
-        public static List<OnlineCustomer> OnlineCustmers { get; set; }
+        public static List<OnlineCustomer> OnlineCustomers { get; set; }
 
         /// <summary>
         /// 1250 gives "₦1,250.00".

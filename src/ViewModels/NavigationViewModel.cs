@@ -556,7 +556,7 @@ namespace Prinotix.ViewModels
 
             if (result != null && result.data != null && result.data.Count > 0)
             {
-                Helper.OnlineCustmers = result.data;
+                Helper.OnlineCustomers = result.data;
                 foreach (OnlineCustomer notice in result.data)
                 {
                     if (notices != null)
@@ -570,7 +570,7 @@ namespace Prinotix.ViewModels
                     notices.Add(new VersionModel()
                     {
                         name = notice.customerId.ToString(),
-                        message = "You have " + Helper.OnlineCustmers.Count.ToString() + " online pending order",
+                        message = "You have " + Helper.OnlineCustomers.Count.ToString() + " online pending order",
                         date = notice.addDate,
                         title = "Online Order",
                         ClickedNotice = new BaseCommand(_OnlineOrders),
