@@ -106,8 +106,8 @@ namespace Prinotix.ViewModels
                 string view = obj.ToString();
                 // Type.GetType returns null for a name it cannot find. Activator.CreateInstance
                 // then throws, and the catch below handles it.
-                System.Type viewName = System.Type.GetType("Prinotix.ViewModels." + view);
-                CurrentPageViewModel = (IPageViewModel)Activator.CreateInstance(viewName);
+                System.Type viewModelType = System.Type.GetType("Prinotix.ViewModels." + view);
+                CurrentPageViewModel = (IPageViewModel)Activator.CreateInstance(viewModelType);
                 // However the login page is reached, it starts the pollers once.
                 if (CurrentPageViewModel is LoginViewModel && _timer == null)
                     StartPollers(Helper.OurContact);
