@@ -65,9 +65,9 @@ namespace Prinotix.ViewModels
                     LoginEnable = false;
                     var content = new System.Net.Http.FormUrlEncodedContent(post);
                     var result = await ServerRequest.SendRequest<Authentication>(Link, System.Net.Http.HttpMethod.Post, content);
-                    if (result != null && result.success == true && int.TryParse(result.data?.ToString(), out int n))
+                    if (result != null && result.success == true && int.TryParse(result.data?.ToString(), out int changed))
                     {
-                        if (Convert.ToInt32(result.data.ToString()) > 0)
+                        if (changed > 0)
                         {
                             var query = new Query();
                             string hashed = Helper.HashPassword(NewPassword);
