@@ -45,18 +45,16 @@ namespace Prinotix.ViewModels
 
         /// <summary>
         /// Numbers customers from 1 for display and wires each selection command. The items are
-        /// changed in place, so newlist holds the same objects as data.
+        /// changed in place.
         /// </summary>
         private void set_data(List<OnlineCustomer> data)
         {
             int count = 1;
-            List<OnlineCustomer> newlist = new List<OnlineCustomer>();
             foreach (OnlineCustomer cus in data)
             {
                 cus.SelectedCustomer = new BaseCommand(_SelectedCustomer);
                 cus.Active = new SolidColorBrush(Colors.Transparent);
                 cus.sn = count;
-                newlist.Add(cus);
                 count++;
             }
             Customers = data;
@@ -89,12 +87,12 @@ namespace Prinotix.ViewModels
         /// One entry per order date. The total is the sum of the line amounts, and the confirm
         /// command finds the entry by that date.
         /// </summary>
-        private void add_to_co(ref List<CustomerOrder> co, string date, List<OnlineOrder> oi, double total)
+        private void add_customer_order(ref List<CustomerOrder> orders, string date, List<OnlineOrder> items, double total)
         {
-            co.Add(new CustomerOrder()
+            orders.Add(new CustomerOrder()
             {
                 OrderDate = date,
-                OrderItems = oi,
+                OrderItems = items,
                 CustomerId = CustomerId,
                 ConfirmOrder = new BaseCommand(_ConfirmOrder),
                 Total = total,
@@ -121,8 +119,8 @@ namespace Prinotix.ViewModels
                     Products = new List<ItemsOnSale>();
                     try
                     {
-                        List<CustomerOrder> co = new List<CustomerOrder>();
-                        List<OnlineOrder> oi = new List<OnlineOrder>();
+                        List<CustomerOrder> orders = new List<CustomerOrder>();
+                        List<OnlineOrder> items = new List<OnlineOrder>();
                         // Grouping relies on the server returning lines ordered by date. Each
                         // change of date closes the group before it. For example, dates A,A,B,A
                         // give three groups, and the two A groups share one date key.
@@ -132,22 +130,22 @@ namespace Prinotix.ViewModels
                         {
                             if (i > 0 && date != result.data[i].orderDate)
                             {
-                                add_to_co(ref co, date, oi, total);
-                                oi = new List<OnlineOrder>();
+                                add_customer_order(ref orders, date, items, total);
+                                items = new List<OnlineOrder>();
                                 total = 0;
                             }
 
                             date = result.data[i].orderDate;
-                            oi.Add(result.data[i]);
+                            items.Add(result.data[i]);
                             total += result.data[i].amount;
                             ProductIds.Add(result.data[i].productsId);
                         }
 
                         // Closes the final group, which the loop never flushes.
-                        if (oi.Count > 0)
-                            add_to_co(ref co, date, oi, total);
+                        if (items.Count > 0)
+                            add_customer_order(ref orders, date, items, total);
 
-                        MyOrder = co;
+                        MyOrder = orders;
                         // Loads stock for every product in the orders, so the confirm step can
                         // compare quantities. If a product is not found locally, its stock is not
                         // checked.
@@ -188,9 +186,9 @@ namespace Prinotix.ViewModels
                 }
 
                 Customers[index].Active = new SolidColorBrush(Colors.White);
-                var inx = Customers;
+                var list = Customers;
                 Customers = null;
-                Customers = inx;
+                Customers = list;
 
                 if (Helper.OurContact.website != null)
                 {
