@@ -38,7 +38,7 @@ namespace Prinotix.ViewModels
             PreserveButton = new BaseCommand(preserveButton);
             SaveMescilleanous = new BaseCommand(saveMescilleanous);
             CloseMescilleanous = new BaseCommand(closeMescilleanous);
-            categ();
+            load_categories();
         }
 
 
@@ -102,10 +102,10 @@ namespace Prinotix.ViewModels
                     // DRINKS".
                     if (Categories != null && Categories.Count > 0)
                     {
-                        List<CategoryButton> tempC = new List<CategoryButton>();
+                        List<CategoryButton> buttons = new List<CategoryButton>();
                         for (int i = 0; i < Categories.Count; i++)
                         {
-                            tempC.Add(new CategoryButton
+                            buttons.Add(new CategoryButton
                             {
                                 SaveEdit = Categories[i].SaveEdit,
                                 ButtonWidth = buttonWidth,
@@ -113,7 +113,7 @@ namespace Prinotix.ViewModels
                                 categoryId = Categories[i].categoryId
                             });
                         }
-                        Categories = tempC;
+                        Categories = buttons;
                     }
 
                     OnPropertyChanged("GridCPWidth");
@@ -640,15 +640,15 @@ namespace Prinotix.ViewModels
 
 
         }
-        private async void categ()
+        private async void load_categories()
         {
             try
             {
                 List<Models.Category> c = await query.GetCategoriesAsync();
-                List<CategoryButton> _i = new List<CategoryButton>();
+                List<CategoryButton> buttons = new List<CategoryButton>();
                 for (int i = 0; i < c.Count; i++)
                 {
-                    _i.Add(new CategoryButton
+                    buttons.Add(new CategoryButton
                     {
 
                         SaveEdit = new BaseCommand(_category),
@@ -661,7 +661,7 @@ namespace Prinotix.ViewModels
                 // products.
                 if (Helper.SystemSettings.useMiscellaneous > 0)
                 {
-                    _i.Add(new CategoryButton
+                    buttons.Add(new CategoryButton
                     {
                         SaveEdit = new BaseCommand(_showmiscellaneous),
                         ButtonWidth = buttonWidth,
@@ -670,7 +670,7 @@ namespace Prinotix.ViewModels
                     });
                 }
 
-                Categories = _i;
+                Categories = buttons;
 
 
             }
