@@ -425,11 +425,11 @@ namespace Prinotix.ViewModels
 
         bool clickSelected = false;
         /// <summary>
-        /// Runs on every change of Name or Phone. The parameter is the text just changed, not
-        /// necessarily the phone. Nothing is searched when both fields are empty. clickSelected
-        /// suppresses exactly one search and is then cleared.
+        /// Runs on every change of Name or Phone, with the text just changed. Nothing is searched
+        /// when both fields are empty. clickSelected suppresses exactly one search and is then
+        /// cleared.
         /// </summary>
-        private async void search_customers(string phone)
+        private async void search_customers(string text)
         {
             SearchClientVisibility = Visibility.Collapsed;
             if (string.IsNullOrEmpty(Phone) && string.IsNullOrEmpty(Name) || clickSelected)
@@ -438,7 +438,7 @@ namespace Prinotix.ViewModels
                 return;
             }
 
-            List<Customer> c = await query.GetCustomersAsync(phone);
+            List<Customer> c = await query.GetCustomersAsync(text);
             if (c != null && c.Count > 0)
             {
                 SearchCustomers = c;
@@ -538,7 +538,7 @@ namespace Prinotix.ViewModels
             // and used with the price entered now.
             if (i > 0)
             {
-                setmescillaneousItems(p[0]);
+                add_miscellaneous_item(p[0]);
             }
             else
             {
@@ -549,7 +549,7 @@ namespace Prinotix.ViewModels
                     if (pr != null && pr.Count > 0)
                     {
                         pr[0].unitSalePrice = MsAmount;
-                        setmescillaneousItems(pr[0]);
+                        add_miscellaneous_item(pr[0]);
                     }
                     else
                         MessageBox.Show("Operation failed. Please try again later", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
@@ -569,7 +569,7 @@ namespace Prinotix.ViewModels
 
         }
 
-        void setmescillaneousItems(Product p)
+        void add_miscellaneous_item(Product p)
         {
             Cart.Add(new ItemsOnSale
             {
