@@ -906,7 +906,6 @@ namespace Prinotix.ViewModels
                     it[i].stock = it[i].bought - it[i].sold;
                     it[i].AllowPriceInput = Settings.AllowPriceInput;
                     it[i].BorederColor = Settings.BorederColor;
-                    it[i].product = it[i].product;
 
 
                     if (CartItem != null && CartItem.Count > 0)
@@ -1003,8 +1002,7 @@ namespace Prinotix.ViewModels
 
                 for (int i = 0; i < Categories.Count; i++)
                 {
-                    int xi = Categories[i].categoryId;
-                    if (xi.ToString() == selectedCategory)
+                    if (Categories[i].categoryId.ToString() == selectedCategory)
                         Categories[i].CatButtonColour = new SolidColorBrush(Colors.Gray);
                     else
                         Categories[i].CatButtonColour = new SolidColorBrush(Colors.SteelBlue);
@@ -1069,12 +1067,10 @@ namespace Prinotix.ViewModels
                 // Example: bought 10 and sold 7 allow a cart quantity of at most 3.
                 if (CartItem[c].Quantity + CartItem[c].sold < CartItem[c].bought)
                 {
-                    List<ItemsOnSale> o = CartItem;
-                    o[c].Quantity++;
-                    o[c].stock--;
-                    // Assigning the same list does not fire the setter, so the total is
+                    CartItem[c].Quantity++;
+                    CartItem[c].stock--;
+                    // The list itself is the same, so its setter does not fire and the total is
                     // recalculated explicitly.
-                    CartItem = o;
                     updateTotal();
                 }
                 else
