@@ -207,7 +207,7 @@ namespace Prinotix.Services
 
         public Task<int> DeleteDispatched(string id)
         {
-            return Database.ExecuteAsync($"DELETE FROM Supplies WHERE Id=?", id);
+            return Database.ExecuteAsync("DELETE FROM Supplies WHERE Id=?", id);
         }
         public Task<List<Supplies>> GetDispatchedAsync(int saleId)
         {
@@ -303,7 +303,7 @@ namespace Prinotix.Services
         
          public Task<List<Product>> GetProductLastAsync()
         {
-            string stmt = string.Format("SELECT * FROM Product ORDER BY productId DESC LIMIT 1");
+            string stmt = "SELECT * FROM Product ORDER BY productId DESC LIMIT 1";
             return Database.QueryAsync<Product>(stmt);
         }
 
@@ -391,7 +391,7 @@ namespace Prinotix.Services
         public Task<List<Settings>> GetSettingsAsync()
         {
             // Contact rows are read through the Settings shape.
-            string stmt = string.Format("SELECT * FROM Contact");
+            string stmt = "SELECT * FROM Contact";
             return Database.QueryAsync<Settings>(stmt);
         }
         public Task<int> UpdateContactAsync(Contact contact)
@@ -413,7 +413,7 @@ namespace Prinotix.Services
         //get intenet table
         public Task<List<InternetChecks>> GetInternetCheckAsync()
         {
-            string stmt = string.Format("SELECT * FROM InternetChecks");
+            string stmt = "SELECT * FROM InternetChecks";
             return Database.QueryAsync<InternetChecks>(stmt);
         }
         public Task<int> UpdateSalesAsync(Sale sale)
