@@ -9,7 +9,7 @@ namespace Prinotix.Views
     public partial class ProductKeyView : UserControl
     {
         /// <summary>
-        /// Builds the view from its markup, which holds only an empty grid and names no elements.
+        /// Builds the view from its markup, which names no elements.
         /// </summary>
         public ProductKeyView()
         {

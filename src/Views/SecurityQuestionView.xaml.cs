@@ -10,7 +10,7 @@ namespace Prinotix.Views
     {
         public SecurityQuestionView()
         {
-            // Loads the empty grid declared in the markup; this view names no elements.
+            // Loads the markup; this view names no elements.
             InitializeComponent();
         }
     }

@@ -10,7 +10,7 @@ namespace Prinotix.Views
     {
         public TokenView()
         {
-            // Loads an empty grid; the markup declares no named elements here.
+            // Loads the markup, which declares no named elements.
             InitializeComponent();
         }
     }

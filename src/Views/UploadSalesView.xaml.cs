@@ -10,7 +10,7 @@ namespace Prinotix.Views
     {
         public UploadSalesView()
         {
-            // Loads an empty grid; no named elements come from the markup.
+            // Loads the markup; no named elements come from it.
             InitializeComponent();
         }
     }
