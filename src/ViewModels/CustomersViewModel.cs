@@ -272,8 +272,7 @@ namespace Prinotix.ViewModels
             SalesPrint = c;
 
             List<Records> cc = new List<Records>();
-            List<string> products = new List<string>();
-            string a = "";
+            string invoice = "";
             double total = 0;
             double grandtotal = 0;
 
@@ -283,7 +282,7 @@ namespace Prinotix.ViewModels
                     // A change of invoice number closes the invoice before it. Its running total
                     // and print command go on that invoice's last row, so rows must come back in
                     // order of invoice.
-                    if (c[i].invoiceNumber != a && !String.IsNullOrEmpty(a))
+                    if (c[i].invoiceNumber != invoice && !String.IsNullOrEmpty(invoice))
                     {
                         // total holds only the sum for the current invoice. grandtotal keeps
                         // adding across every invoice in the range.
@@ -292,16 +291,10 @@ namespace Prinotix.ViewModels
                         c[i - 1].Print = new BaseCommand(_print);
                         total = 0;
                     }
-                    a = c[i].invoiceNumber;
+                    invoice = c[i].invoiceNumber;
                     total += c[i].amount;
                     grandtotal += c[i].amount;
                     cc.Add(c[i]);
-
-                    if (!products.Contains(c[i].product))
-                    {
-                        products.Add(c[i].product);
-                    }
-
                 }
                 // The last invoice has no following row to close it, so it is finished here, after
                 // the loop.
@@ -316,7 +309,6 @@ namespace Prinotix.ViewModels
 
             Records = cc;
             view = (CollectionView)CollectionViewSource.GetDefaultView(Records);
-            PropertyGroupDescription desc = new PropertyGroupDescription("Register");
             // The filter is put on the default view of the new list, so a product search works on
             // each load that follows.
             view.Filter = RecordFilter;
