@@ -119,7 +119,6 @@ namespace Prinotix.ViewModels
                 List<PurchaseItems> items = await query.GetPurchaseItemsAsync(d[i].identifier);
                 string id = "";
                 double total = 0;
-                List<Payments> data = pay;
                 List<Payments> payList = new List<Payments>();
 
                 for (int x = 0; x < pay.Count; x++)
@@ -139,11 +138,11 @@ namespace Prinotix.ViewModels
                             // append paymentDate and paid from list of payments
                             double sum = 0;
                             double discount = 0;
-                            List<Payments> dx = data.FindAll(z=>z.salesIdentifier== pay[x].salesIdentifier);
+                            List<Payments> dx = pay.FindAll(z=>z.salesIdentifier== pay[x].salesIdentifier);
                             for (int o = 0; o < dx.Count; o++)
                             {
                                 // paid is reduced by the discount on the shared objects. Those
-                                // objects are still held by data and pay.
+                                // objects are still held by pay.
                                 dx[o].paid = dx[o].paid - dx[o].discounts;
                                 sum += dx[o].paid;
                                 discount += dx[o].discounts;
@@ -174,11 +173,11 @@ namespace Prinotix.ViewModels
                                     });
                             }
 
-                            string mydis = discount > 0 ? "Discount: " + Helper.CurrencyFormat(discount) : "";
+                            string discountText = discount > 0 ? "Discount: " + Helper.CurrencyFormat(discount) : "";
                             dx.Add(new Payments
                             {
                                 paid = sum,
-                                paymentDate = mydis,
+                                paymentDate = discountText,
                                 fontWeight = FontWeights.Bold
                             });
 
