@@ -100,13 +100,13 @@ namespace Prinotix.ViewModels
            
             List<DasboardSummary> s = await query.GetGrossSalesAsync();
             List<DasboardSummary> c = await query.GetKingCustomerAsync();
-            List<DasboardSummary> sold = await query.GetHighestSoldItemAsync();
+            List<DasboardSummary> highestSold = await query.GetHighestSoldItemAsync();
             List<Debtor> debtors = await query.GetDebtorsAsync();
 
 
             Gross = Dash(s, "Items Sold",true);
             King = Dash(c, "", true);
-            Sold = Dash(sold);
+            Sold = Dash(highestSold);
 
 
 
