@@ -170,14 +170,14 @@ namespace Prinotix.ViewModels
                     if (this.ViewSelectedProduct == Visibility.Collapsed)
                         this.ViewSelectedProduct = Visibility.Visible;
 
-                    var dt = await query.GetDispatchedAsync(Record.saleId);
-                    var sds = new List<SupplyData>();
+                    var dispatched = await query.GetDispatchedAsync(Record.saleId);
+                    var supplies = new List<SupplyData>();
 
                     previousSupplied = 0;
-                    foreach (var d in dt)
+                    foreach (var d in dispatched)
                     {
                         previousSupplied += d.dispatchedQuantity;
-                        sds.Add(new SupplyData
+                        supplies.Add(new SupplyData
                         {
                             destination = d.destination,
                             dispatchedDate = d.dispatchedDate,
@@ -190,7 +190,7 @@ namespace Prinotix.ViewModels
                             Delete = new Public.BaseCommand(deleteDispatched)
                         });
                     }
-                    Dispatches = sds;
+                    Dispatches = supplies;
                     Quantity = Record.quantity - previousSupplied;
                     CanSaveDispatch = Visibility.Collapsed;
                     if (previousSupplied < Record.quantity)
